@@ -1,0 +1,6 @@
+namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
+{
+    internal sealed partial class MeasurementResults
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using NationalInstruments.InstrumentFramework.RFmx.RFSigAn;
+using NationalInstruments.RFmx.InstrMX;
+using System.Collections.Generic;
+
+namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
+{
+    internal sealed class AmplitudeUnitToInstrUnitConverter : IPowerUnitToInstrUnitConverter
+    {
+        private static readonly IDictionary<long, RFmxInstrMXPowerUnits> _amplitudeUnitToInstrUnitMapping = new Dictionary<long, RFmxInstrMXPowerUnits>()
+        {
+            { 0L, RFmxInstrMXPowerUnits.Dbm },
+            { 1L, RFmxInstrMXPowerUnits.DbmRms },
+            { 2L, RFmxInstrMXPowerUnits.VoltsPeak }
+        };
+
+        public RFmxInstrMXPowerUnits ConvertUnit(long powerUnit)
+        {
+            return _amplitudeUnitToInstrUnitMapping[powerUnit];
+        }
+    }
+}
