@@ -1,5 +1,5 @@
 using NationalInstruments.RFmx.InstrMX;
-using NationalInstruments.InstrumentFramework.IID.Library;
+using NationalInstruments.Core;
 using NationalInstruments.InstrumentFramework.Plugin;
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using NationalInstruments.InstrumentFramework.RFmx.Pulse;
 using NationalInstruments.InstrumentFramework.RFmx.RFSigAn;
-using NationalInstruments.InstrumentFramework.Services;
 using rfsigan = NationalInstruments.InstrumentFramework.RFSigAn;
 
 namespace NationalInstruments.InstrumentFramework.RFmx.Pulse

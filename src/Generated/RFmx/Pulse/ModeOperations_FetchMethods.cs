@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using NationalInstruments.RFmx.InstrMX;
-using NationalInstruments.InstrumentFramework.IID.Library;
-using NationalInstruments.InstrumentFramework.IID.Library.Attributes;
 using NationalInstruments.InstrumentFramework.Plugin;
 using NationalInstruments.InstrumentFramework.RFmx;
 using NationalInstruments.InstrumentFramework.RFmx.Pulse;

@@ -9,6 +9,8 @@ using NationalInstruments.InstrumentFramework.RFSigAn;
 
 namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
 {
+    using AttributeFactory = NationalInstruments.InstrumentFramework.RFmx.RFSigAn.AttributeFactory;
+
     internal static class ModeAttributes
     {
         private const string ModeFolder = "Pulse Personality";

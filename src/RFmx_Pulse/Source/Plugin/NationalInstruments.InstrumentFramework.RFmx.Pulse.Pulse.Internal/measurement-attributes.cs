@@ -7,6 +7,8 @@ using NationalInstruments.InstrumentFramework.RFmx.Pulse;
 
 namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
 {
+    using AttributeFactory = NationalInstruments.InstrumentFramework.RFmx.RFSigAn.AttributeFactory;
+
     internal static class MeasurementAttributes
     {
         const string MeasurementFolder = "Pulse";

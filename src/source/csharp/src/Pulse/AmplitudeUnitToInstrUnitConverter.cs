@@ -9,8 +9,8 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
         private static readonly IDictionary<long, RFmxInstrMXPowerUnits> _amplitudeUnitToInstrUnitMapping = new Dictionary<long, RFmxInstrMXPowerUnits>()
         {
             { 0L, RFmxInstrMXPowerUnits.Dbm },
-            { 1L, RFmxInstrMXPowerUnits.DbmRms },
-            { 2L, RFmxInstrMXPowerUnits.VoltsPeak }
+            { 1L, RFmxInstrMXPowerUnits.VoltsPeak },
+            { 2L, RFmxInstrMXPowerUnits.Watts }
         };
 
         public RFmxInstrMXPowerUnits ConvertUnit(long powerUnit)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using NationalInstruments.Controls;
 using NationalInstruments.FeatureToggles;
 using NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal;
 using NationalInstruments.InstrumentFramework.RFmx.Pulse.Resources;
@@ -291,9 +290,9 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                                 AttributeTag.Pulse_AmplitudeTraceUnit.ToString(),
                                 new Dictionary<long, Units>()
                                 {
-                                    {(long)Pulse.Internal.Mode.TraceUnit.Power, Units.DecibelReferenceOne},
-                                    {(long)Pulse.Internal.Mode.TraceUnit.Voltage, Units.Volts},
-                                    {(long)Pulse.Internal.Mode.TraceUnit.Normalized, Units.LinearGainRatio}
+                                    {(long)AmplitudeTraceUnit.dBm, Units.Dbm},
+                                    {(long)AmplitudeTraceUnit.Voltage, Units.Volts},
+                                    {(long)AmplitudeTraceUnit.Power, Units.Watts}
                                 }), Units.Seconds, double.NaN);
         }
 

@@ -1,6 +1,0 @@
-namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
-{
-    internal sealed partial class MeasurementResults
-    {
-    }
-}
