@@ -118,7 +118,7 @@ namespace NationalInstruments.RFmx.PulseMX
         /// <summary>The pulse the traces show: SelectedPulseTrace (within SelectedBurstTrace when multiburst is on).</summary>
         private int Selected => Math.Clamp((C(Id.MultiburstEnabled) != 0 ? (int)C(Id.SelectedBurstTrace) * BurstLength : 0) + (int)C(Id.SelectedPulseTrace), 0, Math.Max(Count - 1, 0));
 
-        /// <summary>Gets a scalar result: the pulse count, a stability average or a statistic over the pulses (NaN without pulses).</summary>
+        /// <summary>Gets a scalar result: the pulse count, a stability average or a statistic over the pulses' non-NaN values (NaN when there are none).</summary>
         public double GetDouble(int id)
         {
             if (_scalars.TryGetValue(id, out var value))
@@ -182,55 +182,35 @@ namespace NationalInstruments.RFmx.PulseMX
         /// <summary>Gets the amplitude, phase and total stability traces (dB) of that kind; empty when there is nothing to compare.</summary>
         public AnalogWaveform<float>[] StabilityTrace(StabilityTraceKind kind)
         {
-            var pairs = new List<(Complex[] Pulse, Complex[] Reference)>();
+            int position = (int)C(Id.SelectedPulseTrace), burst = (int)C(Id.SelectedBurstTrace);
+            var compared = kind switch
+            {
+                // The selected pulse against the reference pulse.
+                StabilityTraceKind.Intrapulse => Enumerable.Range(Selected, Math.Min(Count, 1)).Select(i => (Pulse: i, Reference: Reference)),
+
+                // The pulse at the selected position of every later burst against the first burst's.
+                StabilityTraceKind.BurstSelectedPosition => Enumerable.Range(1, Count).Select(b => (Pulse: PulseAt(b, position), Reference: PulseAt(0, position))),
+
+                // The selected burst's pulses against the first burst's, position by position.
+                StabilityTraceKind.BurstIntrapulse => Enumerable.Range(0, BurstLength).Select(q => (Pulse: PulseAt(burst, q), Reference: PulseAt(0, q))),
+
+                // Every pulse but the reference against the reference.
+                _ => Enumerable.Range(0, Count).Where(i => i != Reference).Select(i => (Pulse: i, Reference: Reference)),
+            };
+
+            Func<int, Complex[]> window = Segment;
             var timing = Timing(_dt);
-            int burstLength = BurstLength;
-            for (int i = 0; i < Count && kind == StabilityTraceKind.Pulse; i++)
-            {
-                if (i != Reference)
-                {
-                    pairs.Add((Segment(i), Segment(Reference)));
-                }
-            }
-
-            if (Count > 0 && kind == StabilityTraceKind.Intrapulse)
-            {
-                pairs.Add((Segment(Selected), Segment(Reference)));
-            }
-
-            // The pulse at the selected position of every later burst against the one of the first burst.
-            int position = (int)C(Id.SelectedPulseTrace);
-            for (int burst = 1; kind == StabilityTraceKind.BurstSelectedPosition && PulseAt(burst, position) >= 0 && PulseAt(0, position) >= 0; burst++)
-            {
-                pairs.Add((Segment(PulseAt(burst, position)), Segment(PulseAt(0, position))));
-            }
-
-            // The selected burst's pulses against the first burst's, position by position.
-            for (int q = 0; kind == StabilityTraceKind.BurstIntrapulse && q < burstLength; q++)
-            {
-                int pulse = PulseAt((int)C(Id.SelectedBurstTrace), q), reference = PulseAt(0, q);
-                if (pulse >= 0 && reference >= 0)
-                {
-                    pairs.Add((Segment(pulse), Segment(reference)));
-                }
-            }
-
-            if (Count > 0 && kind == StabilityTraceKind.MultipleMeasurementPoints)
+            if (kind == StabilityTraceKind.MultipleMeasurementPoints && Count > 0)
             {
                 // One point every step (percent of the pulse width) from window start to stop; the trace steps in seconds of the mean width.
                 double start = C(Id.MultipleMeasurementPointsWindowStart), stop = C(Id.MultipleMeasurementPointsWindowStop), step = C(Id.MultipleMeasurementPointsWindowStepSize);
                 var points = step > 0 ? Enumerable.Range(0, (int)Math.Floor((stop - start) / step + 1e-9) + 1).Select(j => start + j * step).ToArray() : new[] { start };
                 double width = _pulses.Average(p => p.WidthFall - p.WidthRise) * _dt;
+                window = i => Points(i, points);
                 timing = Timing(step / 100 * width, start / 100 * width);
-                for (int i = 0; i < Count; i++)
-                {
-                    if (i != Reference)
-                    {
-                        pairs.Add((Points(i, points), Points(Reference, points)));
-                    }
-                }
             }
 
+            var pairs = compared.Where(c => c.Pulse >= 0 && c.Reference >= 0).Select(c => (window(c.Pulse), window(c.Reference))).ToList();
             return Stability(pairs, true).Select(values => Trace(values, timing)).ToArray();
         }
 
@@ -336,12 +316,12 @@ namespace NationalInstruments.RFmx.PulseMX
             {
                 p.Top = Level(p.Start, p.Stop, method);
                 p.Base = Level(p.GapStart, p.Start, method);
-                p.LowerRise = Rising(p, Threshold(p, Id.LevelLowerThreshold));
-                p.WidthRise = Rising(p, Threshold(p, Id.LevelWidthThreshold));
-                p.UpperRise = Rising(p, Threshold(p, Id.LevelUpperThreshold));
-                p.UpperFall = Falling(p, Threshold(p, Id.LevelUpperThreshold));
-                p.WidthFall = Falling(p, Threshold(p, Id.LevelWidthThreshold));
-                p.LowerFall = Falling(p, Threshold(p, Id.LevelLowerThreshold));
+                p.LowerRise = Crossing(p, Threshold(p, Id.LevelLowerThreshold), true);
+                p.WidthRise = Crossing(p, Threshold(p, Id.LevelWidthThreshold), true);
+                p.UpperRise = Crossing(p, Threshold(p, Id.LevelUpperThreshold), true);
+                p.UpperFall = Crossing(p, Threshold(p, Id.LevelUpperThreshold), false);
+                p.WidthFall = Crossing(p, Threshold(p, Id.LevelWidthThreshold), false);
+                p.LowerFall = Crossing(p, Threshold(p, Id.LevelLowerThreshold), false);
             }
 
             for (int i = 0; i < Count; i++)
@@ -355,24 +335,27 @@ namespace NationalInstruments.RFmx.PulseMX
                 }
             }
 
+            // Pulse-to-pulse differences: of each pulse's average phase and frequency from the reference pulse's.
             int reference = Reference;
-            for (int i = 0; i < Count && C(Id.MetricsEnabled) != 0; i++)
+            var phase = _perPulse[(int)Id.ResultsFrequencyAndPhaseAveragePhase];
+            var frequency = _perPulse[(int)Id.ResultsFrequencyAndPhaseAverageFrequency];
+            for (int i = 0; i < Count; i++)
             {
-                // Pulse-to-pulse differences: of the pulse's average phase and frequency from the reference pulse's.
-                Put(Id.ResultsFrequencyAndPhasePulseToPulsePhaseDifference, i, WrapDegrees((_perPulse[(int)Id.ResultsFrequencyAndPhaseAveragePhase][i] - _perPulse[(int)Id.ResultsFrequencyAndPhaseAveragePhase][reference]) * Math.PI / 180));
-                Put(Id.ResultsFrequencyAndPhasePulseToPulseFrequencyDifference, i, _perPulse[(int)Id.ResultsFrequencyAndPhaseAverageFrequency][i] - _perPulse[(int)Id.ResultsFrequencyAndPhaseAverageFrequency][reference]);
+                Put(Id.ResultsFrequencyAndPhasePulseToPulsePhaseDifference, i, WrapDegrees((phase[i] - phase[reference]) * Math.PI / 180));
+                Put(Id.ResultsFrequencyAndPhasePulseToPulseFrequencyDifference, i, frequency[i] - frequency[reference]);
             }
 
             if (C(Id.StabilityEnabled) != 0)
             {
                 // Stability of each pulse against the reference pulse (the reference itself stays NaN); the averages pool all pulses.
-                var pairs = Enumerable.Range(0, Count).Where(i => i != reference).Select(i => (Segment(i), Segment(reference))).ToList();
-                foreach (var i in Enumerable.Range(0, Count).Where(i => i != reference))
+                var others = Enumerable.Range(0, Count).Where(i => i != reference).ToList();
+                var pairs = others.Select(i => (Segment(i), Segment(reference))).ToList();
+                for (int j = 0; j < others.Count; j++)
                 {
-                    var s = Stability(new List<(Complex[], Complex[])> { (Segment(i), Segment(reference)) }, false);
-                    Put(Id.ResultsStabilityAmplitude, i, s[0][0]);
-                    Put(Id.ResultsStabilityPhase, i, s[1][0]);
-                    Put(Id.ResultsStabilityTotal, i, s[2][0]);
+                    var single = Stability(pairs.GetRange(j, 1), false);
+                    Put(Id.ResultsStabilityAmplitude, others[j], single[0][0]);
+                    Put(Id.ResultsStabilityPhase, others[j], single[1][0]);
+                    Put(Id.ResultsStabilityTotal, others[j], single[2][0]);
                 }
 
                 var average = Stability(pairs, false);
@@ -483,35 +466,28 @@ namespace NationalInstruments.RFmx.PulseMX
                 return;
             }
 
-            int a = peak, b = peak;
-            while (a > 0 && c[a - 1] >= c[peak] / 2)
-            {
-                a--;
-            }
-
-            while (b < c.Length - 1 && c[b + 1] >= c[peak] / 2)
-            {
-                b++;
-            }
-
+            int a = Walk(c, peak, -1, (j, k) => c[j] >= c[peak] / 2), b = Walk(c, peak, 1, (j, k) => c[j] >= c[peak] / 2);
             double mainlobe = (b - a + 1) * _dt;
             Put(Id.ResultsTimeSidelobeDelay, i, (peak - zeroLag) * _dt);                                        // lag of the correlation peak
             Put(Id.ResultsTimeSidelobeMainlobeWidth, i, mainlobe);                                              // width where the correlation is at least half its peak (-6 dB)
             Put(Id.ResultsTimeSidelobeCompressionRatio, i, (_pulses[i].WidthFall - _pulses[i].WidthRise) * _dt / mainlobe); // pulse width over mainlobe width
 
             // The sidelobes lie beyond the first minimum on either side of the peak; NaN when there are none.
-            while (a > 0 && c[a - 1] <= c[a])
-            {
-                a--;
-            }
-
-            while (b < c.Length - 1 && c[b + 1] <= c[b])
-            {
-                b++;
-            }
-
+            a = Walk(c, a, -1, (j, k) => c[j] <= c[k]);
+            b = Walk(c, b, 1, (j, k) => c[j] <= c[k]);
             double sidelobe = Math.Max(a > 0 ? Max(c, 0, a) : double.MinValue, b < c.Length - 1 ? Max(c, b + 1, c.Length) : double.MinValue);
             Put(Id.ResultsTimeSidelobePeakSidelobeLevel, i, sidelobe < 0 ? double.NaN : DbAmplitude(sidelobe / c[peak])); // highest sidelobe relative to the peak, dB
+        }
+
+        /// <summary>Steps from index k in that direction while keep(next, current) holds; returns where it stopped.</summary>
+        private static int Walk(double[] c, int k, int step, Func<int, int, bool> keep)
+        {
+            while (k + step >= 0 && k + step < c.Length && keep(k + step, k))
+            {
+                k += step;
+            }
+
+            return k;
         }
 
         /// <summary>The LevelComputationMethod statistic of the amplitude of samples [from, to): 0 mean, 1 median, 2 mode (of 100 bins).</summary>
@@ -552,48 +528,22 @@ namespace NationalInstruments.RFmx.PulseMX
                 : p.Base + fraction * (p.Top - p.Base);
         }
 
-        /// <summary>Fractional sample index where the amplitude rises through the level, nearest the detected start.</summary>
-        private double Rising(Edges p, double level)
+        /// <summary>Fractional sample index where the amplitude passes through the level on the rising (or falling) edge, nearest the detected edge.</summary>
+        private double Crossing(Edges p, double level, bool rising)
         {
-            int k = p.Start;
-            if (_amp[k] >= level)
+            int outward = rising ? -1 : 1, k = rising ? p.Start : p.Stop - 1, outer = rising ? p.GapStart : p.GapStop - 1, inner = rising ? p.Stop - 1 : p.Start;
+            while (_amp[k] >= level && k != outer && _amp[k + outward] >= level)
             {
-                while (k > p.GapStart && _amp[k - 1] >= level)
-                {
-                    k--;
-                }
-            }
-            else
-            {
-                while (k < p.Stop - 1 && _amp[k] < level)
-                {
-                    k++;
-                }
+                k += outward;
             }
 
-            return k == 0 || _amp[k - 1] >= level || _amp[k] < level ? k : k - 1 + (level - _amp[k - 1]) / (_amp[k] - _amp[k - 1]);
-        }
-
-        /// <summary>Fractional sample index where the amplitude falls through the level, nearest the detected stop.</summary>
-        private double Falling(Edges p, double level)
-        {
-            int k = p.Stop - 1;
-            if (_amp[k] >= level)
+            while (_amp[k] < level && k != inner)
             {
-                while (k + 1 < p.GapStop && _amp[k + 1] >= level)
-                {
-                    k++;
-                }
-            }
-            else
-            {
-                while (k > p.Start && _amp[k] < level)
-                {
-                    k--;
-                }
+                k -= outward;
             }
 
-            return k + 1 >= _amp.Length || _amp[k + 1] >= level || _amp[k] < level ? k : k + (_amp[k] - level) / (_amp[k] - _amp[k + 1]);
+            int beyond = k + outward;
+            return beyond < 0 || beyond >= _amp.Length || _amp[beyond] >= level || _amp[k] < level ? k : k + outward * (_amp[k] - level) / (_amp[k] - _amp[beyond]);
         }
 
         private double MeanPower(int from, int to) => to > from ? _amp.Skip(from).Take(to - from).Average(a => a * a / Ohms) : double.NaN;
