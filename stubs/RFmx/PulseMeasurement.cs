@@ -45,17 +45,13 @@ namespace NationalInstruments.RFmx.PulseMX
 
         static PulseMeasurement()
         {
-            foreach (Id id in Enum.GetValues(typeof(Id)))
+            foreach (Id id in Enum.GetValues(typeof(Id)).Cast<Id>().Where(id => (int)id >= RFmxPulseMX.FirstResultId))
             {
                 string name = id.ToString();
-                int kind = Array.FindIndex(StatisticNames, s => name.EndsWith(s, StringComparison.Ordinal) && Enum.IsDefined(typeof(Id), name.Substring(0, name.Length - s.Length)));
-                if ((int)id < RFmxPulseMX.FirstResultId)
+                int kind = Array.FindIndex(StatisticNames, s => name.EndsWith(s, StringComparison.Ordinal) && Enum.IsDefined(typeof(Id), name[..^s.Length]));
+                if (kind >= 0)
                 {
-                    continue;
-                }
-                else if (kind >= 0)
-                {
-                    Statistics[(int)id] = ((int)Enum.Parse<Id>(name.Substring(0, name.Length - StatisticNames[kind].Length)), kind);
+                    Statistics[(int)id] = ((int)Enum.Parse<Id>(name[..^StatisticNames[kind].Length]), kind);
                 }
                 else if (id != Id.ResultsPulseCount && !name.StartsWith("ResultsStabilityAverage", StringComparison.Ordinal))
                 {
@@ -128,20 +124,9 @@ namespace NationalInstruments.RFmx.PulseMX
 
             if (Statistics.TryGetValue(id, out var statistic))
             {
-                var values = _perPulse[statistic.Base].Where(v => !double.IsNaN(v)).ToArray();
-                if (values.Length == 0)
-                {
-                    return double.NaN;
-                }
-
+                var values = _perPulse[statistic.Base].Where(v => !double.IsNaN(v)).DefaultIfEmpty(double.NaN).ToArray();
                 double mean = values.Average();
-                return statistic.Kind switch
-                {
-                    0 => mean,
-                    1 => values.Max(),
-                    2 => values.Min(),
-                    _ => Math.Sqrt(values.Average(v => (v - mean) * (v - mean))),
-                };
+                return statistic.Kind switch { 0 => mean, 1 => values.Max(), 2 => values.Min(), _ => Math.Sqrt(values.Average(v => (v - mean) * (v - mean))) };
             }
 
             // A per-pulse result read as one number gives the first pulse's value.
@@ -298,13 +283,7 @@ namespace NationalInstruments.RFmx.PulseMX
             {
                 if (merged[j].Start > 0)
                 {
-                    _pulses.Add(new Edges
-                    {
-                        Start = merged[j].Start,
-                        Stop = merged[j].Stop,
-                        GapStart = j == 0 ? 0 : merged[j - 1].Stop,
-                        GapStop = j + 1 < merged.Count ? merged[j + 1].Start : n,
-                    });
+                    _pulses.Add(new Edges { Start = merged[j].Start, Stop = merged[j].Stop, GapStart = j == 0 ? 0 : merged[j - 1].Stop, GapStop = j + 1 < merged.Count ? merged[j + 1].Start : n });
                 }
             }
         }
@@ -493,21 +472,11 @@ namespace NationalInstruments.RFmx.PulseMX
         /// <summary>The LevelComputationMethod statistic of the amplitude of samples [from, to): 0 mean, 1 median, 2 mode (of 100 bins).</summary>
         private double Level(int from, int to, int method)
         {
-            var values = _amp.Skip(from).Take(to - from).OrderBy(v => v).ToArray();
-            if (values.Length == 0)
-            {
-                return 0;
-            }
-
-            if (method == 0)
-            {
-                return values.Average();
-            }
-
+            var values = _amp.Skip(from).Take(to - from).OrderBy(v => v).DefaultIfEmpty(0).ToArray();
             double lowest = values[0], bin = (values[^1] - lowest) / 100;
-            if (method == 1 || bin == 0)
+            if (method == 0 || method == 1 || bin == 0)
             {
-                return values[values.Length / 2];
+                return method == 0 ? values.Average() : values[values.Length / 2];
             }
 
             var counts = new int[100];

@@ -268,39 +268,19 @@ namespace NationalInstruments.RFmx.PulseMX
         }
 
         /// <summary>Fetches the amplitude of the whole acquired record in the AmplitudeTraceUnit (dBm, volts or watts).</summary>
-        public int FetchAmplitudeTrace(string selectorString, double timeout, ref AnalogWaveform<float> amplitude)
-        {
-            amplitude = _signal.Result(selectorString).AmplitudeTrace();
-            return 0;
-        }
+        public int FetchAmplitudeTrace(string selectorString, double timeout, ref AnalogWaveform<float> amplitude) => Fetch(selectorString, result => result.AmplitudeTrace(), out amplitude);
 
         /// <summary>Fetches the instantaneous frequency (Hz) of the whole acquired record.</summary>
-        public int FetchFrequencyTrace(string selectorString, double timeout, ref AnalogWaveform<float> frequency)
-        {
-            frequency = _signal.Result(selectorString).FrequencyTrace();
-            return 0;
-        }
+        public int FetchFrequencyTrace(string selectorString, double timeout, ref AnalogWaveform<float> frequency) => Fetch(selectorString, result => result.FrequencyTrace(), out frequency);
 
         /// <summary>Fetches the phase (degrees, wrapped to ±180) of the whole acquired record.</summary>
-        public int FetchPhaseWrappedTrace(string selectorString, double timeout, ref AnalogWaveform<float> phase)
-        {
-            phase = _signal.Result(selectorString).PhaseWrappedTrace();
-            return 0;
-        }
+        public int FetchPhaseWrappedTrace(string selectorString, double timeout, ref AnalogWaveform<float> phase) => Fetch(selectorString, result => result.PhaseWrappedTrace(), out phase);
 
         /// <summary>Fetches the correlation (dB) of the selected pulse with the reference pulse against lag.</summary>
-        public int FetchTimeSidelobeTrace(string selectorString, double timeout, ref AnalogWaveform<float> timeSidelobe)
-        {
-            timeSidelobe = _signal.Result(selectorString).TimeSidelobeTrace();
-            return 0;
-        }
+        public int FetchTimeSidelobeTrace(string selectorString, double timeout, ref AnalogWaveform<float> timeSidelobe) => Fetch(selectorString, result => result.TimeSidelobeTrace(), out timeSidelobe);
 
         /// <summary>Fetches the acquired IQ record.</summary>
-        public int FetchIQTrace(string selectorString, double timeout, ref ComplexWaveform<ComplexSingle> iq)
-        {
-            iq = _signal.Result(selectorString).IQTrace();
-            return 0;
-        }
+        public int FetchIQTrace(string selectorString, double timeout, ref ComplexWaveform<ComplexSingle> iq) => Fetch(selectorString, result => result.IQTrace(), out iq);
 
         /// <summary>Fetches the per-sample stability (dB) of every pulse against the reference pulse.</summary>
         public int FetchStabilityTrace(string selectorString, double timeout, ref AnalogWaveform<float> amplitudeStability, ref AnalogWaveform<float> phaseStability, ref AnalogWaveform<float> totalStability) =>
@@ -326,6 +306,12 @@ namespace NationalInstruments.RFmx.PulseMX
         public int FetchPulseToPulseStabilityTrace(string selectorString, double timeout, ref int[] pulseIndex, ref double[] amplitudeStability, ref double[] phaseStability, ref double[] totalStability)
         {
             _signal.Result(selectorString).PulseToPulseStability(out pulseIndex, out amplitudeStability, out phaseStability, out totalStability);
+            return 0;
+        }
+
+        private int Fetch<T>(string selectorString, Func<PulseMeasurement, T> trace, out T value)
+        {
+            value = trace(_signal.Result(selectorString));
             return 0;
         }
 
