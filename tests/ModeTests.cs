@@ -96,30 +96,19 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Tests
         }
 
         [Fact]
-        public void AutoLevelActionSetsReferenceLevelFromTheInputPeak()
+        public void AutoLevelActionSetsReferenceLevelFromTheInputPeakOverItsInterval()
         {
-            using var host = TestHost.Create(0.2, 0.1);
+            using var host = TestHost.Create(0.2, 0.3);
             Assert.Null(host.Apply("ReferenceLevelHeadroom=1.5"));
-
-            host.PressAutoLevel();
-            host.Run();
-
-            var peakDbm = 10 * Math.Log10(0.2 * 0.2 / 50 * 1000);
-            Assert.Equal(peakDbm + 1.5, host.Value<double>("ReferenceLevel"), 3);
-            Assert.False(host.Value<bool>("AutoLevel"));
-        }
-
-        [Fact]
-        public void AutoLevelMeasuresOverItsIntervalOnly()
-        {
-            using var host = TestHost.Create(0.1, 0.3);
             Assert.Null(host.Apply("AutoLevel_Measurement_Interval=20e-6"));
+            Assert.Contains("between 1E-12", host.Apply("AutoLevel_Measurement_Interval=0"));
 
             host.PressAutoLevel();
             host.Run();
 
-            Assert.Equal(10 * Math.Log10(0.1 * 0.1 / 50 * 1000), host.Value<double>("ReferenceLevel"), 2);
-            Assert.Contains("between 1E-12", host.Apply("AutoLevel_Measurement_Interval=0"));
+            var firstPulsePeakDbm = 10 * Math.Log10(0.2 * 0.2 / 50 * 1000);
+            Assert.Equal(firstPulsePeakDbm + 1.5, host.Value<double>("ReferenceLevel"), 3);
+            Assert.False(host.Value<bool>("AutoLevel"));
         }
 
         [Fact]
