@@ -238,9 +238,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.RFSigAn
 
         public static string RemoveSignalSpecifierFromSelectorString(string selectorString)
         {
-            var parts = new List<string>((selectorString ?? string.Empty).Split('/', StringSplitOptions.RemoveEmptyEntries));
-            parts.RemoveAll(part => part.StartsWith(SignalPrefix, StringComparison.Ordinal));
-            return string.Join("/", parts);
+            return NationalInstruments.RFmx.InstrMX.RFmxSelector.Without(selectorString, "signal");
         }
     }
 
