@@ -85,6 +85,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Tests
             Assert.Equal(13, traces.Count);
             Assert.Equal(new[] { "Pulse Stability Trace", "Pulse to Pulse Stability", "Amplitude Trace", "Frequency Trace", "Phase Wrapped Trace", "IQ vs. Time Trace", "I vs. Time Trace", "Q vs. Time Trace" }, traces.Where(trace => trace.Available).Select(trace => trace.Name));
             Assert.Equal("Pulse Stability Trace", Assert.Single(host.Measurement.DefaultVisibleTraces).Name);
+            Assert.DoesNotContain(traces.SelectMany(trace => trace.DataAttributes).Select(attribute => attribute.Tag), host.Attributes.ContainsKey);
             foreach (var trace in traces.Where(trace => trace.Available))
             {
                 Assert.Equal(0, trace.Fetch(host.DriverOperations));

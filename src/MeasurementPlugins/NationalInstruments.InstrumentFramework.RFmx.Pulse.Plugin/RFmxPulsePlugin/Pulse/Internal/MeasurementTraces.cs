@@ -98,7 +98,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
 
             // Pulse To Pulse Stability Trace.
             measurementTraces.Add(TraceFactory.CreatePointWaveformArrayTrace(
-                    CreatePulseToPulseStabilityTraceAttributes(Strings.PulseToPulseStability, _measurementAllTracesEnabledTag,
+                    CreatePulseToPulseStabilityTraceAttributes(Strings.PulseToPulseStability, AttributeTag.Pulse_Trace_PulseToPulseStabilityTrace.ToString(),
                         new CompositeStateChecker(new IStateChecker[] { traceAvailabilityStateChecker, pulseStabilityTraceCreationStateChecker }),
                         StaticModeOperations.FetchPulseToPulseStabilityTrace,
                         new string[] { Strings.AmplitudeStability, Strings.PhaseStability, Strings.TotalStability }),
