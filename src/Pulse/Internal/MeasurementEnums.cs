@@ -54,29 +54,4 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
         Percentage = 0,
         Db = 1
     }
-
-    // The unit names the measurement attributes are written with, joined to the framework's Units.
-
-    internal static class DETAILEDWAVEFORMUNITS
-    {
-        public const Units NONE = Units.None;
-        public const Units HERTZ = Units.Hertz;
-    }
-
-    internal static class TIMEUNITS
-    {
-        public const Units NONE = Units.None;
-        public const Units SECONDS = Units.Seconds;
-        public const Units PERCENTAGE = Units.Percentage;
-    }
-
-    internal static class LOGARITHMICUNITS
-    {
-        public const Units DBM = Units.Dbm;
-    }
-
-    internal static class POWERUNITS
-    {
-        public const Units WATTS = Units.Watts;
-    }
 }
