@@ -483,9 +483,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
 
         private static DoubleAttribute CreateMeasurementIntervalAttribute()
         {
-            Dictionary<string, int> signalTypeMap = new Dictionary<string, int>() { { "PulseSignal", 0 } };
-
-            return AttributeFactory.CreateAutoLevelMeasurementIntervalAttribute(signalTypeMap: signalTypeMap,
+            return AttributeFactory.CreateAutoLevelMeasurementIntervalAttribute(signalTypeMap: new Dictionary<string, int>() { { "PulseSignal", 0 } },
                                                                                     tag: AttributeTag.AutoLevel_Measurement_Interval.ToString(),
                                                                                     defaultRfmxFitDuration: 0.01,
                                                                                     rangeChecker: new DefaultDoubleRangeChecker(1e-12, Double.MaxValue));
@@ -493,13 +491,13 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
 
         private static DoubleAttribute CreateMeasurementBandwidthAttribute()
         {
-            AttributeAccess attributeAccess = AttributeAccess.ReadWrite;
-            UpdateBehavior updateBehavior = UpdateBehavior.RefreshFromInstrument;
-            int attributeId = 0;
-            ISelectorStringBuilder selectorstringBuilder = new DefaultSelectorStringBuilder(new Dictionary<string, int>() { { "PulseSignal", 0 } });
-            var isInternalVerification = false;
-            var isClonable = false;
-            return new DoubleAttribute(attributeAccess, updateBehavior, attributeId, selectorstringBuilder, isInternalVerification, isClonable, "Measurement Bandwidth", AttributeTag.AutoLevel_Measurement_Bandwidth.ToString(), String.Empty, 
+            return new DoubleAttribute(attributeAccess: AttributeAccess.ReadWrite,
+                                        updateBehavior: UpdateBehavior.RefreshFromInstrument,
+                                        attributeId: 0,
+                                        selectorStringBuilder: new DefaultSelectorStringBuilder(new Dictionary<string, int>() { { "PulseSignal", 0 } }),
+                                        isInternalVerification: false,
+                                        isClonable: false,
+                                        "Measurement Bandwidth", AttributeTag.AutoLevel_Measurement_Bandwidth.ToString(), String.Empty, 
                                         availabilityChecker: new FeatureToggleBasedAvailabilityStateChecker("InstrumentFramework.RFSigAn.FeatureToggle.PulseAutoLevel"),
                                         initialValue: 80e6,
                                         units: new DefaultMetricUnitsChecker(Units.Hertz),
@@ -520,8 +518,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
         {
             return () =>
             {
-                IBooleanAttribute booleanAttribute = (IBooleanAttribute)autoLevelAttribute;
-                booleanAttribute.CurrentValue = true;
+                ((IBooleanAttribute)autoLevelAttribute).CurrentValue = true;
             };
         }
     }

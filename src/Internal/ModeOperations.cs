@@ -125,9 +125,8 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
             }
             try
             {
-                var signalConfigCount = 0UL;
                 var selectorString = SelectorStringUtility.BuildSignalString(ActiveSignalName);
-                instrSession.GetSignalConfigurationState(selectorString, PersonalityID, out stateOfFirstSignal, out signalConfigCount);
+                instrSession.GetSignalConfigurationState(selectorString, PersonalityID, out stateOfFirstSignal, out _);
             }
             catch (Exception)
             {
@@ -545,8 +544,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
             try
             {
                 var selectorString = SelectorStringUtility.BuildSignalString(ActiveSignalName);
-                int resultCount;
-                instrSession.GetActiveResultName(selectorString, PersonalityID, out var resultName, out resultCount);
+                instrSession.GetActiveResultName(selectorString, PersonalityID, out var resultName, out _);
                 return resultName;
             }
             catch (Exception)

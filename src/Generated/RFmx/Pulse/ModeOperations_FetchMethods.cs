@@ -124,7 +124,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse
 		
 		private static NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal.IModeOperationsInternal GetModeOperations(this IDriverOperations driverOperations)
 		{
-			return (NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal.IModeOperationsInternal)((NationalInstruments.InstrumentFramework.RFmx.RFSigAn.IDriverOperations)driverOperations).ModeOperations;
+			return (NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal.IModeOperationsInternal)driverOperations.ModeOperations;
 		}
 	}
 }
