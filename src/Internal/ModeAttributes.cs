@@ -20,8 +20,8 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
             var triggerTypeIQPower = new TriggerTypeStateChecker(AttributeTag.Trigger_Type.ToString(), RFmxTriggerType.IQPowerEdge);
             var triggerTypeDigitalEdge = new TriggerTypeStateChecker(AttributeTag.Trigger_Type.ToString(), RFmxTriggerType.DigitalEdge);
             string segmentedAcquisitionAvailabilityAttribute = AttributeTag.SegmentedAcquisition_Enabled.ToString();
-            var availabilityFalse = new AutoAttributeBasedVisibilityStateChecker(segmentedAcquisitionAvailabilityAttribute, false);
-            var availabilityTrue = new AutoAttributeBasedVisibilityStateChecker(segmentedAcquisitionAvailabilityAttribute, true);
+            var segmentedAcquisitionDisabledChecker = new AutoAttributeBasedVisibilityStateChecker(segmentedAcquisitionAvailabilityAttribute, false);
+            var segmentedAcquisitionEnabledChecker = new AutoAttributeBasedVisibilityStateChecker(segmentedAcquisitionAvailabilityAttribute, true);
 
             List<IDriverAttribute> driverAttributes = new List<IDriverAttribute>()
             {
@@ -305,7 +305,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
                     attributeName: @"Acquisition Length",
                     tag: AttributeTag.AcquisitionLength.ToString(),
                     availableFolder: ModeFolder,
-                    availabilityChecker: availabilityFalse,
+                    availabilityChecker: segmentedAcquisitionDisabledChecker,
                     initialValue: 0.001,
                     units: new DefaultMetricUnitsChecker(Units.Seconds),
                     rangeChecker: new DefaultDoubleRangeChecker(0, Double.PositiveInfinity),
@@ -322,7 +322,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
                     attributeName: @"Enabled",
                     tag: AttributeTag.MaximumPulseCount_Enabled.ToString(),
                     availableFolder: ModeFolder,
-                    availabilityChecker: availabilityFalse,
+                    availabilityChecker: segmentedAcquisitionDisabledChecker,
                     initialValue: false,
                     isClonable: true),
 
@@ -336,7 +336,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
                     attributeName: @"Value",
                     tag: AttributeTag.MaximumPulseCount_Value.ToString(),
                     availableFolder: ModeFolder,
-                    availabilityChecker: new CompositeStateChecker(availabilityFalse, new AutoAttributeBasedVisibilityStateChecker(AttributeTag.MaximumPulseCount_Enabled.ToString(), true)),
+                    availabilityChecker: new CompositeStateChecker(segmentedAcquisitionDisabledChecker, new AutoAttributeBasedVisibilityStateChecker(AttributeTag.MaximumPulseCount_Enabled.ToString(), true)),
                     initialValue: 100,
                     units: new DefaultMetricUnitsChecker(Units.None),
                     rangeChecker: new DefaultIntegerRangeChecker(1, 10000),
@@ -366,7 +366,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
                     attributeName: @"Number of Segments",
                     tag: AttributeTag.SegmentedAcquisition_NumberofSegments.ToString(),
                     availableFolder: ModeFolder,
-                    availabilityChecker: availabilityTrue,
+                    availabilityChecker: segmentedAcquisitionEnabledChecker,
                     initialValue: 1,
                     units: new DefaultMetricUnitsChecker(Units.None),
                     rangeChecker: new DefaultIntegerRangeChecker(1, 10000),
@@ -382,7 +382,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
                     attributeName: @"Length",
                     tag: AttributeTag.SegmentedAcquisition_Length.ToString(),
                     availableFolder: ModeFolder,
-                    availabilityChecker: availabilityTrue,
+                    availabilityChecker: segmentedAcquisitionEnabledChecker,
                     initialValue: 0.00001,
                     units: new DefaultMetricUnitsChecker(Units.Seconds),
                     rangeChecker: new DefaultDoubleRangeChecker(Double.NegativeInfinity, Double.PositiveInfinity),
