@@ -56,7 +56,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
         private const string TopLevelDisplayName = "Top Level";
         private const string TotalStabilityDisplayName = "Total";
 
-        private static readonly Dictionary<string, int> _selectorString = new Dictionary<string, int>() { { "PulseSignal", 0 }, { "PulseResult", 0 } };
+        private static readonly Dictionary<string, int> _selectorStringDictionary = new Dictionary<string, int>() { { "PulseSignal", 0 }, { "PulseResult", 0 } };
 
         /// <summary>
         /// Creates the Pulse results: the per-pulse arrays, and the pulse count and statistics of the results summary.
@@ -267,7 +267,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                 attributeAccess: AttributeAccess.ReadOnly,
                 updateBehavior: UpdateBehavior.IfFetchChangesOrMeasurementReconfigures,
                 attributeId: attributeId,
-                signalTypeMap: _selectorString,
+                signalTypeMap: _selectorStringDictionary,
                 perInstance: true,
                 isInternalVerification: false,
                 attributeName: name,
@@ -288,7 +288,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                 attributeAccess: AttributeAccess.ReadOnly,
                 updateBehavior: UpdateBehavior.IfFetchChangesOrMeasurementReconfigures,
                 attributeId: attributeId,
-                signalTypeMap: _selectorString,
+                signalTypeMap: _selectorStringDictionary,
                 perInstance: true,
                 isInternalVerification: false,
                 attributeName: name,
@@ -303,7 +303,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
 
         private static IDriverAttribute CreateDoubleArrayResult(AttributeTag tag, int attributeId, string name, IUnitsChecker units)
         {
-            return new DoubleArrayAttribute(AttributeAccess.ReadOnly, UpdateBehavior.IfFetchChangesOrMeasurementReconfigures, attributeId, new DefaultSelectorStringBuilder(_selectorString), false, false,
+            return new DoubleArrayAttribute(AttributeAccess.ReadOnly, UpdateBehavior.IfFetchChangesOrMeasurementReconfigures, attributeId, new DefaultSelectorStringBuilder(_selectorStringDictionary), false, false,
                 name, tag.ToString(), MeasurementFolder, new DefaultStateChecker(), new double[0], double.NaN, new NationalInstruments.InstrumentFramework.RFSigAn.NoCoercionStrategy(),
                 units, new DefaultDoubleRangeChecker(double.NegativeInfinity, double.PositiveInfinity), 6, DoubleFormattingMode.DigitsOfPrecision, false);
         }

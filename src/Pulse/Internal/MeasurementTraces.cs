@@ -212,7 +212,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
         static readonly string _measurementEnabledTag = AttributeTag.Pulse_MeasurementEnabled.ToString();
         static readonly string _measurementAllTracesEnabledTag = AttributeTag.Pulse_AllTracesEnabled.ToString();
         static readonly string _measurementPulseStabilityEnabledTag = AttributeTag.Pulse_Stability_Enabled.ToString();
-        static readonly Dictionary<string, int> _selectorString = new Dictionary<string, int>() { { "PulseSignal", 0 }, { "PulseResult", 0 } };
+        static readonly Dictionary<string, int> _selectorStringDictionary = new Dictionary<string, int>() { { "PulseSignal", 0 }, { "PulseResult", 0 } };
 
 
         static IEnumerable<IDriverAttribute> CreatePulseToPulseStabilityTraceAttributes(string label, string traceTag, IStateChecker stateChecker, FetchPointArrayDelegate fetchPointTraceDelegate, IEnumerable<string> plotLegends)
@@ -222,13 +222,13 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                                   NationalInstruments.InstrumentFramework.AttributeAccess.Internal,
                                   NationalInstruments.InstrumentFramework.UpdateBehavior.IfFetchChangesOrMeasurementReconfigures,
                                   0,
-                                  _selectorString,
+                                  _selectorStringDictionary,
                                   true,
                                   label,
                                   traceTag,
                                   string.Empty,
                                   stateChecker,
-                                  selectorStringsBuilder: new SingleElementSelectorStringsBuilder(_selectorString),
+                                  selectorStringsBuilder: new SingleElementSelectorStringsBuilder(_selectorStringDictionary),
                                   fetchPointTraceDelegate,
                                   new DefaultMetricUnitsChecker(Units.Decibels),
                                   Units.None,
@@ -244,14 +244,14 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     NationalInstruments.InstrumentFramework.AttributeAccess.Internal,
                     NationalInstruments.InstrumentFramework.UpdateBehavior.IfFetchChangesOrMeasurementReconfigures,
                     0,
-                    _selectorString,
+                    _selectorStringDictionary,
                     true,
                     Strings.IQTrace,
                     AttributeTag.Pulse_Trace_IQ.ToString(),
                     string.Empty,
                     new CompositeStateChecker(new IStateChecker[] 
                         { new MeasurementTraceStateChecker(_measurementEnabledTag, _measurementAllTracesEnabledTag), new AutoAttributeBasedVisibilityStateChecker(AttributeTag.Pulse_MetricsEnabled.ToString(), true) }),
-                    selectorStringsBuilder: new SingleElementSelectorStringsBuilder(_selectorString),
+                    selectorStringsBuilder: new SingleElementSelectorStringsBuilder(_selectorStringDictionary),
                     fetchIQTraceDelegate: StaticModeOperations.FetchIQTrace,
                     unitsChecker: new DefaultMetricUnitsChecker(Units.Volts),
                     plotLegendLabels: plotLegendLabels)
@@ -279,7 +279,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                             NationalInstruments.InstrumentFramework.AttributeAccess.Internal,
                             NationalInstruments.InstrumentFramework.UpdateBehavior.IfFetchChangesOrMeasurementReconfigures,
                             0,
-                            _selectorString,
+                            _selectorStringDictionary,
                             true,
                             "Amplitude Trace",
                             AttributeTag.Pulse_Trace_Amplitude.ToString(),
@@ -307,13 +307,13 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                             NationalInstruments.InstrumentFramework.AttributeAccess.Internal,
                             NationalInstruments.InstrumentFramework.UpdateBehavior.IfFetchChangesOrMeasurementReconfigures,
                             0,
-                            _selectorString,
+                            _selectorStringDictionary,
                             true,
                             label,
                             traceTag,
                             string.Empty,
                             stateChecker,
-                            selectorStringsBuilder: new SingleElementSelectorStringsBuilder(_selectorString),
+                            selectorStringsBuilder: new SingleElementSelectorStringsBuilder(_selectorStringDictionary),
                             fetchWaveformArrayTraceDelegate,
                             new DefaultMetricUnitsChecker(Units.Decibels), plotLegends);
         }
@@ -329,7 +329,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                             NationalInstruments.InstrumentFramework.AttributeAccess.Internal,
                             NationalInstruments.InstrumentFramework.UpdateBehavior.IfFetchChangesOrMeasurementReconfigures,
                             0,
-                            _selectorString,
+                            _selectorStringDictionary,
                             true,
                             label,
                             traceTag,
