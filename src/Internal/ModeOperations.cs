@@ -263,7 +263,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
 
             foreach (var dictEntry in selectorStringDictionary)
             {
-                if (!dictEntry.Key.Equals("PulseSignal") && !dictEntry.Key.Equals("PulseResult"))
+                if (!dictEntry.Key.Equals(Constants.SignalSpecifier) && !dictEntry.Key.Equals(Constants.ResultsSpecifier))
                 {
                     Log.ReportErrorInternal(0u, "Could not find prefix for the specifier: '" + dictEntry.ToString() + "'.");
                 }
@@ -280,7 +280,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
         /// <param name="selectorString">The selector string.</param>
         public void GetSnapshotStringSpecifiers(IDictionary<string, int> selectorStringDictionary, ref string selectorString)
         {
-            if (_currentResult.IsSnapshot() && selectorStringDictionary.ContainsKey("PulseSignal") && !selectorStringDictionary.ContainsKey("PulseResult"))
+            if (_currentResult.IsSnapshot() && selectorStringDictionary.ContainsKey(Constants.SignalSpecifier) && !selectorStringDictionary.ContainsKey(Constants.ResultsSpecifier))
             {
                 var resultName = CurrentResult.SnapshotResultName;
                 selectorString = SelectorStringUtility.AppendSelectorString(selectorString, RFmxPulseMX.BuildResultString(resultName));
@@ -567,12 +567,12 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
                 appendAction(this, selectorStringDictionary, ref selectorString);
             }
 
-            if (selectorStringDictionary.ContainsKey("PulseSignal"))
+            if (selectorStringDictionary.ContainsKey(Constants.SignalSpecifier))
             {
                 selectorString = SelectorStringUtility.AppendSelectorString(SelectorStringUtility.BuildSignalString(ActiveSignalName), selectorString);
             }
 
-            if (selectorStringDictionary.ContainsKey("PulseResult"))
+            if (selectorStringDictionary.ContainsKey(Constants.ResultsSpecifier))
             {
                 var resultName = CurrentResult.ResultType == ResultType.Snapshot ? CurrentResult.SnapshotResultName : CurrentResult.ResultName;
                 selectorString = SelectorStringUtility.AppendSelectorString(selectorString, RFmxPulseMX.BuildResultString(resultName));

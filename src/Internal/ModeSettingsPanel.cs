@@ -100,9 +100,9 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Internal
 
         private const string MaximumPulseCountBlock = "Maximum Pulse Count";
 
-        private const string PulseIdentifier = "Pulse Identifier";
+        private const string PulseIdentifier = Constants.PulseTierTwoIdentifier;
 
-        public override string ModeName => "Pulse";
+        public override string ModeName => Constants.ModeName;
 
         /// <summary>
         /// Initialize a new instance of <see cref="ModeSettingsPanel"/>.
