@@ -31,7 +31,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
             {
                 AttributeFactory.CreateMeasurementEnabledAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     Measurement.MeasurementEnabledAttributeIdentifier,
                     12587022,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
@@ -44,7 +44,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateBooleanEnumAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587230,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -57,7 +57,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateIntegerAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587231,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -72,7 +72,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateBooleanEnumAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587235,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -85,7 +85,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587236,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -101,7 +101,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587237,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -117,7 +117,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587238,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -133,7 +133,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587010,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -153,7 +153,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587011, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -174,7 +174,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587012, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -190,7 +190,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587013, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -206,7 +206,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateBooleanAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587162,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -219,7 +219,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587016, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -239,7 +239,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587229,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -258,7 +258,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587017, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -277,7 +277,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587018, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -293,7 +293,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587019, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -309,7 +309,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587020, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -325,7 +325,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateBooleanEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587021, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -338,7 +338,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587146, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -358,7 +358,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587147, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -374,7 +374,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587148, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -390,7 +390,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587163, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -410,7 +410,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateBooleanAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587164, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -423,7 +423,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587165, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -439,7 +439,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587149, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -458,7 +458,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587150, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -474,7 +474,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587151, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -490,7 +490,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587152, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -506,7 +506,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateBooleanAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587161,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -519,7 +519,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateIntegerAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587154, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -534,7 +534,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateIntegerAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587155, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -549,7 +549,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateIntegerAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587156, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -564,7 +564,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587145,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -583,7 +583,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateBooleanAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587022,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -596,7 +596,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateIntegerAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587232, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -611,7 +611,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateIntegerAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587153, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -626,7 +626,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587228, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -653,7 +653,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     new AmplitudeUnitToInstrUnitConverter()),
                 AttributeFactory.CreateBooleanEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587239, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -666,7 +666,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587240, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -690,7 +690,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     false),
                 AttributeFactory.CreateBooleanEnumAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587241, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -703,7 +703,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite, 
-                    (UpdateBehavior.InvalidatesConfiguration), 
+                    UpdateBehavior.InvalidatesConfiguration, 
                     12587242, 
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
@@ -719,7 +719,7 @@ namespace NationalInstruments.InstrumentFramework.RFmx.Pulse.Pulse.Internal
                     true),
                 AttributeFactory.CreateDoubleAttribute(
                     AttributeAccess.ReadWrite,
-                    (UpdateBehavior.InvalidatesConfiguration),
+                    UpdateBehavior.InvalidatesConfiguration,
                     12587243,
                     new Dictionary<string, int>() { { "PulseSignal", 0 } },
                     true,
